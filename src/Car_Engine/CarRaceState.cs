@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Data_Helper;
-using Track_Engine;
-using Point_Engine;
 
 namespace Car_Engine
 {
@@ -215,7 +213,7 @@ namespace Car_Engine
         public event RaceEvent CheckpointEvent;
         public event RaceEvent LapEvent;
 
-        public void Update(Car_Engine.Car _Car, Microsoft.Xna.Framework.Vector3 _CarOldPos, Microsoft.Xna.Framework.Vector3 _CarNewPos, Track_Engine.Track _Track, float _Dt)
+        public void Update(Car_Engine.Car _Car, Microsoft.Xna.Framework.Vector3 _CarOldPos, Microsoft.Xna.Framework.Vector3 _CarNewPos, Track _Track, float _Dt)
         {
             // Добавляем шаг в таймер
             RaceTime += _Dt;

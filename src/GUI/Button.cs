@@ -63,7 +63,7 @@ namespace GUI
             if (Text == null)
                 Data.Add(new byte[0]);
             else
-                Data.Add(FileHalper.StringToBytes(Text));
+                Data.Add(Data_Helper.DataHalper.StringToBytes(Text));
             Data.AddRange(base.Save());
             return Data;
         }
@@ -79,7 +79,7 @@ namespace GUI
             if (_Data[Start].Length == 0)
                 Text = null;
             else
-                Text = FileHalper.BytesToString(_Data[Start]);
+                Text = Data_Helper.DataHalper.BytesToString(_Data[Start]);
             Start ++;
             Start = base.Load(_Data, Start);
             return Start;

@@ -30,7 +30,7 @@ namespace GUI
             // The leading 3 is a type tag for Frame; it is followed by the Color, then the base
             // data, and Load reads them back in the same order.
             Data.Add(BitConverter.GetBytes(3));
-            Data.Add(FileHalper.StructToArray(Color));
+            Data.Add(Data_Helper.DataHalper.StructToArray(Color));
             Data.AddRange(base.Save());
             return Data;
         }
@@ -41,7 +41,7 @@ namespace GUI
 
             // The Color must be read from the entry that comes right after the type tag, before
             // the base data, matching the order Save writes.
-            Color = (Color)FileHalper.ArrayToStruct(_Data[i], typeof(Color));
+            Color = (Color)Data_Helper.DataHalper.ArrayToStruct(_Data[i], typeof(Color));
             i++;
 
             i = base.Load(_Data, i);

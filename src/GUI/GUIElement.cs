@@ -366,7 +366,7 @@ namespace GUI
             if (Name == null)
                 Data.Add(new byte[0]);
             else
-                Data.Add(FileHalper.StringToBytes(Name));
+                Data.Add(Data_Helper.DataHalper.StringToBytes(Name));
 			Data.AddRange(Rectangle.Save());
             if (StickHorizontalElement != null)
                 Data.Add(StickHorizontalElement.IDFull.Save());
@@ -396,7 +396,7 @@ namespace GUI
             if (_Data[Start].Length == 0)
                 Name = null;
             else
-                Name = FileHalper.BytesToString(_Data[Start]);
+                Name = Data_Helper.DataHalper.BytesToString(_Data[Start]);
             Start++;
             Rectangle.Load(_Data,ref Start);
             if (_Data[Start].Length == 0)

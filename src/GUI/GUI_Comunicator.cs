@@ -51,7 +51,7 @@ namespace GUI
         public float Value = 0;
         public GUIElement MainElement=null;
         public GUI_ID MainElementId;
-        public PositionUnits Unit;
+        public GUIValueUnits Unit;
         public GUIElement UnitElement = null;
         public GUI_ID UnitElementId;
     }
@@ -71,8 +71,8 @@ namespace GUI
         public GUIElement MainElement;
         public GUI_ID MainElementId;
 
-        public PositionUnits Unit;
-        public PositionTypes Type;
+        public GUIValueUnits Unit;
+        public GUIValueTypes Type;
 
         public GUIElement UnitElement=null;
         public GUI_ID UnitElementId;

@@ -189,7 +189,7 @@ namespace GUI
             if (MainElement == null)
                 return null;
 
-            return FileHalper.ArrayFromListArray(MainElement.Save());
+            return Data_Helper.DataHalper.ArrayFromListArray(MainElement.Save());
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace GUI
         /// </summary>
         public void Load(byte[] _Data)
         {
-            List<byte[]> lArray = FileHalper.ListArrayFromArray(_Data);
+            List<byte[]> lArray = Data_Helper.DataHalper.ListArrayFromArray(_Data);
             int index = 0;
             MainElement = GUIElement.Load(lArray, ref index);
             MainElement.SetElement(-1, 0, new GUI_ID(), null, this);

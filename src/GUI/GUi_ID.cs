@@ -58,7 +58,7 @@ namespace GUI
         {
             byte[] arr = new byte[IDs.Count * 4];
             for (int i = 0; i < IDs.Count; i++)
-                FileHalper.IntToByteArray(arr, IDs[i], i * 4);
+                Data_Helper.DataHalper.IntToByteArray(arr, IDs[i], i * 4);
 
 
             return arr;

@@ -1,0 +1,19 @@
+using Microsoft.Xna.Framework.Graphics;
+
+namespace GUI
+{
+    /// <summary>
+    /// Textures and font the GUI elements draw with. Button holds three state frames side by side
+    /// and CheckBox six.
+    /// </summary>
+    public class Style
+    {
+        public Texture2D Button;
+        public Texture2D Frame;
+        public Texture2D Form;
+        public Texture2D TextBox;
+        public Texture2D CheckBox;
+        public Texture2D Pixel;
+        public SpriteFont Font;
+    }
+}
