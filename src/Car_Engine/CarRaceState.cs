@@ -145,7 +145,7 @@ namespace Car_Engine
             l = BitConverter.ToInt32(_Data, Start);
             Start += 4; // Пропускаем длину
            
-            if (l <= 0 || l >= _Data.Length - Start) return;
+            if (l <= 0 || l > _Data.Length - Start) return;
 
             // Читаем в класс
             if (CarStates == null)

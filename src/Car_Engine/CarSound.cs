@@ -45,6 +45,10 @@ namespace Car_Engine
             CarEngineSound.Volume = 0;
             WheelsSkeedSound.Volume = 0;
             FrameHitSound.Volume = 0;
+            CarEngineSound.IsLooped = true;
+            WheelsSkeedSound.IsLooped = true;
+            CarEngineSound.Play();
+            WheelsSkeedSound.Play();
         }
         public void Update(Car _Car)
         {

@@ -98,7 +98,7 @@ namespace XNA_Car_Game
 
         #endregion
 
-        string ServerUrl = "http://203.0.113.10:81/";
+        string ServerUrl = Environment.GetEnvironmentVariable("SERVER_URL") ?? "http://203.0.113.10:81/";
 
         public bool NeedReloadMap;
 
@@ -190,6 +190,7 @@ namespace XNA_Car_Game
             Thread GCThread = new Thread(GCCollectThread);
             GCThread.IsBackground = true;
             GCThread.Priority = ThreadPriority.Highest;
+            GCThread.Start();
             
 
 

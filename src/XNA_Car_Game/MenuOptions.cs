@@ -895,9 +895,9 @@ namespace XNA_Car_Game
             ge.Rectangle.Position = new Vector2(0f, 0);
             ge.Rectangle.Size = new Vector2(0.25f, 1);
             Gui.MainElement.Add(ge);
-            // MapTimes is indexed by track number here, so entry i must belong to track i. When
-            // there is no entry the time is 0, and 0 means "no record" below.
-            float cTime = Game.GameState.MapTimes.Count > Game.SelectTrack ? Game.GameState.MapTimes[Game.SelectTrack].Time : 0;
+            // MapTimes is searched by its Map field. When there is no entry the time is 0, and 0
+            // means "no record" below.
+            float cTime = Game.GameState.MapTimes.FirstOrDefault(m => m.Map == Game.SelectTrack).Time;
             Lblb = new GUI.Lable();
             Lblb.Rectangle.Position = new Vector2(0.1f, 0f);
             // Example: a cTime of 63.25 shows as "63.3". A cTime of 0 shows dashes.

@@ -1,6 +1,7 @@
 // Stand-in for the Android host (Android.App): the activity base class, its attribute, and the
 // launcher that starts the activity marked MainLauncher, as Android does on a phone.
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 
@@ -40,11 +41,13 @@ namespace Android.App
         }
 
         /// <summary>
-        /// Android's part of the start: create the launcher activity and call its OnCreate.
+        /// Android's part of the start: give the app its files folder (SpecialFolder.Personal,
+        /// which is $HOME/Documents here), create the launcher activity and call its OnCreate.
         /// </summary>
         public static void Main()
         {
-            Type type = Assembly.GetEntryAssembly().GetTypes()
+            Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents"));
+            Type type = typeof(Activity).Assembly.GetTypes()
                 .First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Activity activity = (Activity)Activator.CreateInstance(type);
             activity.OnCreate(null);

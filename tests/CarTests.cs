@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Car_Engine;
+using Microsoft.Xna.Framework;
+using XNA_Car_Game;
+using Xunit;
+
+public class CarTests
+{
+    // The engine's physics step.
+    const float Dt = 0.002f;
+
+    /// <summary>
+    /// The real Track over a 2 x 2 map of zero heights: GetHeigh clamps to the map, so the ground
+    /// is flat at 0 everywhere.
+    /// </summary>
+    static Track FlatTrack()
+    {
+        Track track = (Track)RuntimeHelpers.GetUninitializedObject(typeof(Track));
+        track.Width = track.Height = 2;
+        track.MeterInPixel = 1;
+        track.Checkpoints = new List<Checkpoint>();
+        typeof(Track).GetField("Heights", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(track, new float[4]);
+        return track;
+    }
+
+    /// <summary>
+    /// Car _N from Cars.GetCar, at rest on the flat track for 2 s.
+    /// </summary>
+    static Car SettledCar(int _N, Track _Track)
+    {
+        Game1 game = TestGame.Game;
+        Car car = null;
+        TestGame.Do(() => car = TestGame.Get<EngineMain>(game, "Engine").Cars.GetCar(_N));
+        car.Physics.Position = new Vector3(0, 0, 1);
+        car.Physics.VelocityZero();
+        car.Physics.AfterPhysicsUpdate();
+        Run(car, _Track, 2);
+        return car;
+    }
+
+    static void Run(Car _Car, Track _Track, float _Seconds)
+    {
+        for (int i = 0; i < _Seconds / Dt; i++)
+            _Car.Update(_Track, Dt, Vector3.Zero);
+    }
+
+    [Fact]
+    public void CarAtRestSettlesOnItsWheels()
+    {
+        Track track = FlatTrack();
+        for (int n = 0; n < 4; n++)
+        {
+            Car car = SettledCar(n, track);
+            Run(car, track, 1);
+
+            Assert.True(car.Physics.Velocity.Length() < 0.01f);
+            Assert.True(car.Physics.CarUpVector.Z > 0.999f);
+            foreach (Wheel w in car.Physics.Wheels)
+            {
+                Assert.False(w.Fly);
+                Assert.InRange(w.Suspension, 0.02f, 0.2f);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Full gas for 5 s, then full brake; the dearer cars are faster.
+    /// </summary>
+    [Fact]
+    public void GasSpeedsUpForwardAndBrakeStops()
+    {
+        Track track = FlatTrack();
+        float lastSpeed = 0;
+        for (int n = 0; n < 4; n++)
+        {
+            Car car = SettledCar(n, track);
+            car.Physics.Gas = 1;
+            Run(car, track, 5);
+
+            float speed = Vector3.Dot(car.Physics.Velocity, car.Physics.CarDirection);
+            Assert.True(speed > 15 && speed > lastSpeed);
+            Assert.True(Math.Abs(car.Physics.Position.Y) < 0.5f);
+            // The driven wheels turn with the road.
+            Assert.True(car.Physics.DriveWheels[0].Spin * car.Physics.DriveWheels[0].R > speed * 0.9f);
+            lastSpeed = speed;
+
+            // Setting gas releases the brake, so gas goes first.
+            car.Physics.Gas = 0;
+            car.Physics.Brake = 1;
+            Run(car, track, 5);
+            Assert.True(car.Physics.Velocity.Length() < 0.05f);
+            Assert.Equal(0, car.Physics.Wheels[0].Spin);
+        }
+    }
+
+    [Fact]
+    public void SteeredWheelsTurnTheCar()
+    {
+        Track track = FlatTrack();
+        Car car = SettledCar(2, track);
+        car.Physics.Gas = 1;
+        while (car.Physics.Velocity.Length() < 10)
+            Run(car, track, 0.1f);
+
+        // A positive angle turns the wheels toward +Y, to the left.
+        car.Physics.Gas = 0.2f;
+        car.Physics.WheelsAngle = 0.3f;
+        float heading = car.Physics.CarRotationZ;
+        Run(car, track, 1);
+
+        Assert.True(car.Physics.CarRotationZ - heading > 0.3f);
+        Assert.True(car.Physics.CarUpVector.Z > 0.99f);
+    }
+
+    [Fact]
+    public void WheelDataRoundTripsThroughCarSave()
+    {
+        Car car = SettledCar(1, FlatTrack());
+        byte[] data = car.Save();
+        Car loaded = new Car(null, null, data, 1);
+
+        Assert.Equal(car.Physics.Elements.Count, loaded.Physics.Elements.Count);
+        Assert.Equal(data, loaded.Save());
+        Assert.Equal(2, loaded.Physics.Drive);
+        Assert.Equal(2, loaded.Physics.SteeringWheels.Count);
+    }
+}
