@@ -15,9 +15,10 @@ namespace GUI
 		{
 			int w = _Src.Width / 3;
 			int h = _Src.Height / 3;
-			// A destination narrower or lower than two corners shrinks the corners to half of it.
-			int dw = Math.Min(w, _Dest.Width / 2);
-			int dh = Math.Min(h, _Dest.Height / 2);
+			// A destination smaller than the source shrinks the corners in proportion: a 32-pixel
+			// source with 10-pixel corners drawn 18 pixels wide gets 5-pixel corners.
+			int dw = Math.Min(w, _Dest.Width * w / _Src.Width);
+			int dh = Math.Min(h, _Dest.Height * h / _Src.Height);
 
 			int[] SrcX = { _Src.X, _Src.X + w, _Src.Right - w };
 			int[] SrcW = { w, _Src.Width - 2 * w, w };
