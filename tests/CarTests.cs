@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using Car_Engine;
 using Microsoft.Xna.Framework;
 using XNA_Car_Game;
@@ -13,17 +11,13 @@ public class CarTests
     const float Dt = 0.002f;
 
     /// <summary>
-    /// The real Track over a 2 x 2 map of zero heights: GetHeigh clamps to the map, so the ground
-    /// is flat at 0 everywhere.
+    /// Track 0 loaded at height scale 0, as EngineMain.LoadTrack takes it: flat ground at 0.
     /// </summary>
     static Track FlatTrack()
     {
-        Track track = (Track)RuntimeHelpers.GetUninitializedObject(typeof(Track));
-        track.Width = track.Height = 2;
-        track.MeterInPixel = 1;
-        track.Checkpoints = new List<Checkpoint>();
-        typeof(Track).GetField("Heights", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(track, new float[4]);
-        return track;
+        EngineMain engine = TestGame.Get<EngineMain>(TestGame.Game, "Engine");
+        TestGame.Do(() => engine.LoadTrack(0, 0, 2));
+        return engine.Track;
     }
 
     /// <summary>

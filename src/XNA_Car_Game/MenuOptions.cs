@@ -1321,7 +1321,7 @@ namespace XNA_Car_Game
             L.Text = "Best result";
             EE.Add(L);
 
-            // Unlike the map menu, this searches MapTimes by its Map field. If more than one entry
+            // As in the map menu, this searches MapTimes by its Map field. If more than one entry
             // matches, their labels are drawn at the same spot.
             for (int i = 0; i < Game.GameState.MapTimes.Count; i++)
             {
