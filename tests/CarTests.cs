@@ -15,7 +15,7 @@ public class CarTests
     /// </summary>
     static Track FlatTrack()
     {
-        EngineMain engine = TestGame.Get<EngineMain>(TestGame.Game, "Engine");
+        EngineMain engine = TestGame.Engine;
         TestGame.Do(() => engine.LoadTrack(0, 0, 2));
         return engine.Track;
     }
@@ -27,7 +27,7 @@ public class CarTests
     {
         Game1 game = TestGame.Game;
         Car car = null;
-        TestGame.Do(() => car = TestGame.Get<EngineMain>(game, "Engine").Cars.GetCar(_N));
+        TestGame.Do(() => car = TestGame.Engine.Cars.GetCar(_N));
         car.Physics.Position = new Vector3(0, 0, 1);
         car.Physics.VelocityZero();
         car.Physics.AfterPhysicsUpdate();

@@ -14,14 +14,12 @@ public class ContentTests
     public void ContentLoadsAndEngineLoopFollowsGas()
     {
         Game1 game = TestGame.Game;
-        // MenuOptions is internal to the game, so its handlers are called by name.
-        object menu = TestGame.Get<object>(game, "MenuOptions");
-        EngineMain engine = TestGame.Get<EngineMain>(game, "Engine");
+        EngineMain engine = TestGame.Engine;
         TestGame.Do(() =>
         {
-            menu.GetType().GetMethod("EnterSingleRaceMod").Invoke(menu, new object[] { null });
+            TestGame.Menu("EnterSingleRaceMod", (object)null);
             game.MapSelect(null);
-            menu.GetType().GetMethod("StartRace").Invoke(menu, new object[] { null });
+            TestGame.Menu("StartRace", (object)null);
         });
         TestGame.Frames(10);
 

@@ -23,15 +23,6 @@ public class GUITests
         _Gui.Update(new MouseState(_Point.X, _Point.Y, 0, _Left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
     }
 
-    /// <summary>
-    /// Opens a screen through the game's own (internal) MenuOptions.
-    /// </summary>
-    static void Menu(Game1 _Game, string _Create)
-    {
-        object menu = TestGame.Get<object>(_Game, "MenuOptions");
-        menu.GetType().GetMethod(_Create).Invoke(menu, null);
-    }
-
     [Fact]
     public void NicknameBoxTakesTextFromOnScreenKeyboard()
     {
@@ -40,7 +31,7 @@ public class GUITests
         {
             GUI.GUI gui = TestGame.Get<GUI.GUI>(game, "Gui");
             game.Online.PlayerName = "";
-            Menu(game, "CreateChallengeMenu");
+            TestGame.Menu("CreateChallengeMenu");
             GUI.TextBox box = gui.CreateElementsList().OfType<GUI.TextBox>().Single();
 
             Click(gui, box);
@@ -61,8 +52,8 @@ public class GUITests
         TestGame.Do(() =>
         {
             GUI.GUI gui = TestGame.Get<GUI.GUI>(game, "Gui");
-            Menu(game, "CreateOptionsControlsMenu");
-            Car_Engine.Options options = TestGame.Get<Car_Engine.EngineMain>(game, "Engine").Options;
+            TestGame.Menu("CreateOptionsControlsMenu");
+            Car_Engine.Options options = TestGame.Engine.Options;
             GUI.ScrollBar bar = gui.CreateElementsList().OfType<GUI.ScrollBar>().First();
             GUI.Lable lable = TestGame.Get<GUI.Lable>(TestGame.Get<object>(game, "MenuOptions"), "SteeringWheelOrder");
             Rectangle r = bar.Rec;

@@ -76,7 +76,7 @@ public class OnlineTests
         {
             Game1 game = TestGame.Game;
             GUI.GUI gui = TestGame.Get<GUI.GUI>(game, "Gui");
-            EngineMain engine = TestGame.Get<EngineMain>(game, "Engine");
+            EngineMain engine = TestGame.Engine;
 
             TestGame.Do(() =>
             {

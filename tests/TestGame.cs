@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using Car_Engine;
 using XNA_Car_Game;
 using Xunit;
 
@@ -83,7 +84,25 @@ public static class TestGame
     }
 
     /// <summary>
-    /// Reads a field the game keeps private, e.g. Get&lt;EngineMain&gt;(game, "Engine").
+    /// The shared game's engine.
+    /// </summary>
+    public static EngineMain Engine
+    {
+        get { return Get<EngineMain>(Game, "Engine"); }
+    }
+
+    /// <summary>
+    /// Calls a method of the game's MenuOptions (internal to the game) by name, on the game's
+    /// thread, e.g. Menu("StartRace", (object)null) as its button does.
+    /// </summary>
+    public static void Menu(string _Method, params object[] _Args)
+    {
+        object menu = Get<object>(Game, "MenuOptions");
+        menu.GetType().GetMethod(_Method).Invoke(menu, _Args);
+    }
+
+    /// <summary>
+    /// Reads a field the game keeps private, e.g. Get&lt;GUI.GUI&gt;(game, "Gui").
     /// </summary>
     public static T Get<T>(object _Object, string _Field)
     {

@@ -7,18 +7,13 @@ using Xunit;
 
 public class TrackTests
 {
-    static EngineMain Engine(Game1 _Game)
-    {
-        return TestGame.Get<EngineMain>(_Game, "Engine");
-    }
-
     [Fact]
     public void CarDrivenAcrossEveryCheckpointFinishesLap()
     {
         Game1 game = TestGame.Game;
         TestGame.Do(() =>
         {
-            EngineMain engine = Engine(game);
+            EngineMain engine = TestGame.Engine;
             engine.LoadTrack(0, 2, 2);
             engine.RaceCars = new List<Car>();
             Car car = engine.LoadCar(0);
@@ -53,11 +48,11 @@ public class TrackTests
         Game1 game = TestGame.Game;
         TestGame.Do(() =>
         {
-            TrackState state = Engine(game).Tracks.TracksState[1];
+            TrackState state = TestGame.Engine.Tracks.TracksState[1];
             game.RaceMod = 2;
             game.SelectTrack = 1;
             game.GameState = new GameState();
-            game.Car = Engine(game).Cars.GetCar(0);
+            game.Car = TestGame.Engine.Cars.GetCar(0);
             game.Car.State.CheckpointsTimes.Add(state.SilverTime - 1);
             game.RaceEnd();
 
@@ -90,7 +85,7 @@ public class TrackTests
         Game1 game = TestGame.Game;
         TestGame.Do(() =>
         {
-            EngineMain engine = Engine(game);
+            EngineMain engine = TestGame.Engine;
             engine.LoadTrack(2, 2, 2);
             Track track = engine.Track;
             Checkpoint c = track.Checkpoints[0];
@@ -114,7 +109,7 @@ public class TrackTests
         Game1 game = TestGame.Game;
         TestGame.Do(() =>
         {
-            EngineMain engine = Engine(game);
+            EngineMain engine = TestGame.Engine;
             engine.LoadTrack(1, 1, 2);
             Track track = engine.Track;
             // Map pixels 50 and 51 of row 30, and halfway between them.
