@@ -11,7 +11,7 @@ public  static class StructManager {
         byte[] Array = new byte[Size];
         IntPtr Buffer = Marshal.AllocHGlobal(Size);
 
-        Marshal.StructureToPtr(_Struct, Buffer, true);
+        Marshal.StructureToPtr(_Struct, Buffer, false);
         Marshal.Copy(Buffer, Array, 0, Size);
         // The unmanaged buffer is freed right after copying, and only the managed array is
         // returned.

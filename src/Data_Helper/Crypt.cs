@@ -30,8 +30,9 @@ namespace Data_Helper
 		{
 			CryptoStream cryptoStream = InternalDecrypt(data, password);
 
-			StreamReader reader = new StreamReader(cryptoStream);
-			return DataHalper.StringToBytes(reader.ReadToEnd());
+			MemoryStream memoryStream = new MemoryStream();
+			cryptoStream.CopyTo(memoryStream);
+			return memoryStream.ToArray();
 		}
 
 		public static string Decrypt(string data, string password)

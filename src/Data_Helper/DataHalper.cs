@@ -157,7 +157,7 @@ namespace Data_Helper
 		public static void LongToByteArray(byte[] _B, long _I, int _Start)
 		{
 			byte[] t = System.BitConverter.GetBytes(_I);
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < 8; i++)
 			{
 				_B[_Start + i] = t[i];
 			}
@@ -190,7 +190,7 @@ namespace Data_Helper
 			byte[] arrRet = new byte[len];
 			
 			IntPtr ptr = Marshal.AllocHGlobal (len);
-			Marshal.StructureToPtr(_Struct, ptr, true);
+			Marshal.StructureToPtr(_Struct, ptr, false);
 			Marshal.Copy (ptr, arrRet, 0, len);
 			
 			Marshal.FreeHGlobal (ptr);
@@ -235,7 +235,7 @@ namespace Data_Helper
 				l += _List[i].Length;
 			}
 			if (l == 0)
-				return null;
+				return new byte[0];
 
 			byte[] r = new byte[l];
 			l = 0;
@@ -258,8 +258,6 @@ namespace Data_Helper
 			while (i < _Data.Length)
 			{
 				int l = BitConverter.ToInt32(_Data, i);
-				if (l == 0)
-					break;
 				i += 4;
 				r.Add(GetArrayFromArray(_Data, i, l));
 				i += l;
