@@ -77,6 +77,38 @@ public class GUITests
     }
 
     /// <summary>
+    /// A form filled before it is added to the GUI, as a menu can build one: each element is
+    /// found by its id, a label takes null text, and an element made a root of its own is no
+    /// longer measured against its old parent.
+    /// </summary>
+    [Fact]
+    public void TreeBuiltBeforeAddingIsFoundByIds()
+    {
+        Game1 game = TestGame.Game;
+        TestGame.Do(() =>
+        {
+            GUI.GUI gui = TestGame.Get<GUI.GUI>(game, "Gui");
+            GUI.GUIElement form = new GUI.GUIElement(), first = new GUI.GUIElement(), last = new GUI.GUIElement();
+            GUI.Lable lable = new GUI.Lable { Text = "Laps" };
+            form.Add(first);
+            form.Add(last);
+            last.Add(lable);
+            gui.MainElement.Add(form);
+
+            foreach (GUI.GUIElement e in new[] { form, first, last, lable })
+                Assert.Same(e, gui.FindElement(e.IDFull));
+
+            Assert.True(lable.Rec.Width > 0);
+            lable.Text = null;
+            Assert.Equal(0, lable.Rec.Width);
+
+            last.SetElement(0, 0, new GUI.GUI_ID(), null, gui);
+            last.Rectangle.Size = new Vector2(0.5f, 0.5f);
+            Assert.Equal(0, last.Rec.Width);
+        });
+    }
+
+    /// <summary>
     /// Parent at 100 with size 800, element size 100: Percent values are fractions of the parent
     /// size, Pixel values are pixels, each measured from the anchor its type names.
     /// </summary>

@@ -82,19 +82,18 @@ namespace GUI
 		}
 
 		/// <summary>
-		/// The child's local id is Elements.Count taken after the add, so it is one-based here,
-		/// while SetElement numbers re-linked children from zero.
+		/// The child's local id is its index in Elements, as SetElement numbers re-linked children.
 		/// </summary>
 		public void Add(GUIElement _Element)
 		{
 			Elements.Add(_Element);
-			_Element.SetElement(Level, Elements.Count, IDFull, this, GUI);
+			_Element.SetElement(Level, Elements.Count - 1, IDFull, this, GUI);
 		}
 		/// <summary>
 		/// Re-links this element to a parent and GUI, first unhooking handlers from the previous
-		/// ones so repeated calls never subscribe twice. _GUI must not be null because its handlers
-		/// are attached unconditionally. Children are re-linked in turn so their Level and IDFull
-		/// follow this element's.
+		/// ones so repeated calls never subscribe twice. With a null _GUI no handlers are attached;
+		/// they are once the tree is added to a GUI. Children are re-linked in turn so their Level
+		/// and IDFull follow this element's.
 		/// </summary>
 		public virtual void SetElement(int _Level, int _IDLocal, GUI_ID _ID, GUIElement _Parent, GUI _GUI)
 		{
@@ -114,9 +113,12 @@ namespace GUI
 				GUI.KaysPrassed -= KaysPrassed;
 			}
 			GUI = _GUI;
-			SelectEvent += GUI.ElementSelect;
-			MouseMoveEvent += GUI.ElementMouseMove;
-			GUI.KaysPrassed += KaysPrassed;
+			if (GUI != null)
+			{
+				SelectEvent += GUI.ElementSelect;
+				MouseMoveEvent += GUI.ElementMouseMove;
+				GUI.KaysPrassed += KaysPrassed;
+			}
 
 			for (int i = 0; i < Elements.Count; i++)
 			{
@@ -157,12 +159,12 @@ namespace GUI
 		}
 
 		/// <summary>
-		/// Walks down by taking IDs[Level] at each depth and stops once Level reaches the last
-		/// index of the path.
+		/// Walks down by taking IDs[Level] at each depth and stops once Level reaches the length
+		/// of the path, which is the Level of the element it names.
 		/// </summary>
 		public GUIElement FindElement(GUI_ID _ID)
 		{
-			if (Level >= _ID.IDs.Count - 1)
+			if (Level >= _ID.IDs.Count)
 				return this;
 				return Elements[_ID.IDs[Level]].FindElement(_ID);
 		}

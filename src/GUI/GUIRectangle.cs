@@ -119,9 +119,9 @@ namespace GUI
             if (Parent != null)
                 Parent.UpdatedEvent -= new ElementEvent(Update);
 
+            Parent = tmpParent;
             if (tmpParent == null)
                 return;
-            Parent = tmpParent;
             Parent.UpdatedEvent += new ElementEvent(Update);
             if (Owner != null)
                 Update(Owner);

@@ -201,7 +201,7 @@ namespace GUI
             List<byte[]> lArray = Data_Helper.DataHalper.ListArrayFromArray(_Data);
             int index = 0;
             MainElement = GUIElement.Load(lArray, ref index);
-            MainElement.SetElement(-1, 0, new GUI_ID(), null, this);
+            MainElement.SetElement(0, 0, new GUI_ID(), null, this);
         }
 
         #endregion

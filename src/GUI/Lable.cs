@@ -47,9 +47,9 @@ namespace GUI
                 return;
             Text_ = _Text;
             // Before a GUI is attached, no font can be measured and only the scale is applied;
-            // SetElement measures again later.
+            // SetElement measures again later. Null text is measured as an empty string.
             if(GUI != null)
-                Rectangle.Size = GUI.Style.Font.MeasureString(Text_);
+                Rectangle.Size = GUI.Style.Font.MeasureString(Text_ ?? "");
             Rectangle.Size *= Scale;
         }
         /// <summary>
