@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Car_Engine;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
 using XNA_Car_Game;
 using Xunit;
 
@@ -61,7 +62,7 @@ public class CarTests
     }
 
     /// <summary>
-    /// Full gas for 5 s, then full brake; the dearer cars are faster.
+    /// Full gas for 5 s, then full brake, then full reverse; the dearer cars are faster.
     /// </summary>
     [Fact]
     public void GasSpeedsUpForwardAndBrakeStops()
@@ -87,7 +88,36 @@ public class CarTests
             Run(car, track, 5);
             Assert.True(car.Physics.Velocity.Length() < 0.05f);
             Assert.Equal(0, car.Physics.Wheels[0].Spin);
+
+            car.Physics.Gas = -1;
+            Run(car, track, 2);
+            Assert.True(Vector3.Dot(car.Physics.Velocity, car.Physics.CarDirection) < -1);
         }
+    }
+
+    /// <summary>
+    /// A finger on the brake zone, then on the gas zone while the car slides and turns the way
+    /// the assist steers, so that it raises gas past 1: the brake is released.
+    /// </summary>
+    [Fact]
+    public void TouchOnGasReleasesBrake()
+    {
+        Game1 game = TestGame.Game;
+        Car car = SettledCar(1, FlatTrack());
+        CarControls controls = game.Controls;
+        TestGame.Do(() =>
+        {
+            controls.UpdateRectanges();
+            car.Physics.Velocity = new Vector3(10, 2, 0);
+            car.Physics.AngleVelocity = new Vector3(0, 0, 1);
+            foreach (Rectangle zone in new[] { controls.BrakeAnalogRec, controls.GasAnalogRec })
+            {
+                TouchLocation touch = new TouchLocation(1, TouchLocationState.Moved, new Vector2(zone.Center.X, zone.Center.Y));
+                controls.Update(car, new TouchCollection(new[] { touch }));
+            }
+        });
+        Assert.True(car.Physics.Gas > 0.9f);
+        Assert.Equal(0, car.Physics.Brake);
     }
 
     [Fact]
@@ -120,5 +150,45 @@ public class CarTests
         Assert.Equal(data, loaded.Save());
         Assert.Equal(2, loaded.Physics.Drive);
         Assert.Equal(2, loaded.Physics.SteeringWheels.Count);
+
+        // Load on a car made before also sets the car's parameters.
+        Car other = new Car(null, null);
+        other.Load(data);
+        Assert.Equal(2, other.Physics.Drive);
+        Assert.Equal(2, other.Physics.SteeringWheels.Count);
+
+        // Steering moved from the front wheels to the rear ones: the count stays, the list follows.
+        foreach (Wheel w in other.Physics.Wheels)
+            w.Steering = w.Position.X < 0;
+        other.Physics.UpdateCarParams();
+        Assert.Equal(2, other.Physics.SteeringWheels.Count);
+        Assert.All(other.Physics.SteeringWheels, w => Assert.True(w.Position.X < 0));
+    }
+
+    /// <summary>
+    /// A car bought through the car menu's handler stays open, once, over save and load cycles.
+    /// </summary>
+    [Fact]
+    public void BoughtCarStaysOpenOverSaveAndLoad()
+    {
+        Game1 game = TestGame.Game;
+        TestGame.Do(() =>
+        {
+            game.GameState = new GameState();
+            game.GameState.Money = 20000;
+            game.SelectCar = 1;
+            game.CarBuy(null);
+            Assert.Equal(5000, game.GameState.Money);
+            game.GameState.Save();
+
+            for (int i = 0; i < 2; i++)
+            {
+                GameState state = new GameState();
+                Assert.True(state.Load());
+                Assert.Equal(new byte[] { 0, 1 }, state.CarOpen);
+                Assert.Equal(5000, state.Money);
+                state.Save();
+            }
+        });
     }
 }

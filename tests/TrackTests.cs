@@ -15,30 +15,36 @@ public class TrackTests
         {
             EngineMain engine = TestGame.Engine;
             engine.LoadTrack(0, 2, 2);
-            engine.RaceCars = new List<Car>();
-            Car car = engine.LoadCar(0);
-            engine.RaceManager = new RaceManager(car, 1, true, engine);
-            bool ended = false;
-            engine.RaceManager.RaceEnd += () => ended = true;
-            // The countdown ends: the car is set to start and physics runs.
-            engine.RaceManager.Update(4.1f);
-
-            Track track = engine.Track;
-            for (int i = 0; i <= track.Checkpoints.Count; i++)
+            // One lap forward, then reverse with no laps (0): checkpoint 0, then the last down to 1.
+            foreach (int way in new[] { 1, -1 })
             {
-                Assert.False(ended);
-                // Off the ground at 500 m/s, the car crosses the line in the engine's next 2 ms
-                // steps.
-                Checkpoint c = track.Checkpoints[i % track.Checkpoints.Count];
-                car.Physics.Position = new Vector3(c.Pos - c.Direction * 0.5f, track.GetHeigh(c.Pos) + 3);
-                car.Physics.Velocity = new Vector3(c.Direction * 500, 0);
-                engine.GameTime = DateTime.Now.Ticks - 20000;
-                engine.Update();
+                int laps = way == 1 ? 1 : 0;
+                engine.RaceCars = new List<Car>();
+                Car car = engine.LoadCar(0);
+                engine.RaceManager = new RaceManager(car, laps, way == 1, engine);
+                bool ended = false;
+                engine.RaceManager.RaceEnd += () => ended = true;
+                // The countdown ends: the car is set to start and physics runs.
+                engine.RaceManager.Update(4.1f);
+
+                Track track = engine.Track;
+                int n = track.Checkpoints.Count;
+                for (int i = 0; i < n + laps; i++)
+                {
+                    Assert.False(ended);
+                    // Off the ground at 500 m/s, the car crosses the line in the engine's next 2 ms
+                    // steps.
+                    Checkpoint c = track.Checkpoints[(n + way * i) % n];
+                    car.Physics.Position = new Vector3(c.Pos - c.Direction * 0.5f * way, track.GetHeigh(c.Pos) + 3);
+                    car.Physics.Velocity = new Vector3(c.Direction * 500 * way, 0);
+                    engine.GameTime = DateTime.Now.Ticks - 20000;
+                    engine.Update();
+                }
+                Assert.True(ended);
+                Assert.Equal(laps + 1, car.State.Lap);
+                engine.RaceManager = null;
+                engine.UpdateFromReplay = false;
             }
-            Assert.True(ended);
-            Assert.Equal(2, car.State.Lap);
-            engine.RaceManager = null;
-            engine.UpdateFromReplay = false;
         });
     }
 

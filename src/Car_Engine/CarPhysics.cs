@@ -134,8 +134,9 @@ namespace Car_Engine
             if (_Gas > 1) { gas = 255; return; }
             if (_Gas < -1) { gas = 0; return; }
 
-            // 0.5 gives 127 + 64 = 191. Setting gas in range always releases the brake.
-            gas = (byte)(127 + (_Gas * 128));
+            // 0.5 gives 127 + 64 = 191, and -1 gives 0. Setting gas in range always releases the
+            // brake.
+            gas = (byte)Math.Max(0, 127 + (_Gas * 128));
             brake = 0;
         }
 
@@ -215,40 +216,20 @@ namespace Car_Engine
             }
 
             // Обновляем ссылочные массивы при малейшем изменении конфигурации
-            if (Wheels.Count != WheelsCount)
-            {
-                Wheels = new List<Wheel>();
+            Wheels = new List<Wheel>();
+            for (int i = 0; i < Elements.Count; i++) if (!Elements[i].Frame) Wheels.Add(Elements[i]);
 
-                for (int i = 0; i < Elements.Count; i++) if (!Elements[i].Frame) Wheels.Add(Elements[i]);
-            }
+            SteeringWheels = new List<Wheel>();
+            for (int i = 0; i < Elements.Count; i++) if (Elements[i].Steering) SteeringWheels.Add(Elements[i]);
 
-            if (SteeringWheels.Count != SteeringWheelsCount)
-            {
-                SteeringWheels = new List<Wheel>();
+            DriveWheels = new List<Wheel>();
+            for (int i = 0; i < Elements.Count; i++) if (Elements[i].Drive) DriveWheels.Add(Elements[i]);
 
-                for (int i = 0; i < Elements.Count; i++) if (Elements[i].Steering) SteeringWheels.Add(Elements[i]);
-            }
+            Effects = new List<Wheel>();
+            for (int i = 0; i < Elements.Count; i++) if (Elements[i].Effect) Effects.Add(Elements[i]);
 
-            if (DriveWheels.Count != DriveWheelsCount)
-            {
-                DriveWheels = new List<Wheel>();
-
-                for (int i = 0; i < Elements.Count; i++) if (Elements[i].Drive) DriveWheels.Add(Elements[i]);
-            }
-
-            if (Effects.Count != EffectsCount)
-            {
-                Effects = new List<Wheel>();
-
-                for (int i = 0; i < Elements.Count; i++) if (Elements[i].Effect) Effects.Add(Elements[i]);
-            }
-
-            if (Frames.Count != FramesCount)
-            {
-                Frames = new List<Wheel>();
-
-                for (int i = 0; i < Elements.Count; i++) if (Elements[i].Frame && !Elements[i].Effect) Frames.Add(Elements[i]);
-            }
+            Frames = new List<Wheel>();
+            for (int i = 0; i < Elements.Count; i++) if (Elements[i].Frame && !Elements[i].Effect) Frames.Add(Elements[i]);
         }
 
         /// <summary>

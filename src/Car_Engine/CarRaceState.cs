@@ -297,13 +297,15 @@ namespace Car_Engine
                         }
                     }
 
-                    // Without laps, the checkpoint event fires only when the index runs past the
-                    // end.
+                    // Without laps, the checkpoint event fires only once every checkpoint is passed:
+                    // forward when the index runs past the end, in reverse (0, then the last one
+                    // down to 1) when it comes back to 0.
                     if (NoLaps)
                     {
                         // Если чекпоинтов больше чем размер массива 
+                        if (Checkpoint == -1) Checkpoint = _Track.Checkpoints.Count - 1;
 
-                        if (Checkpoint == _Track.Checkpoints.Count)
+                        if (Checkpoint == (TrackForward ? _Track.Checkpoints.Count : 0))
                         {
                             Checkpoint = 0; Lap++;
                             if (CheckpointEvent != null) CheckpointEvent();

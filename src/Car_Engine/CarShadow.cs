@@ -122,7 +122,7 @@ namespace Car_Engine
             this.BasicEffect.Projection = _Proj;
             this.BasicEffect.LightingEnabled = false;
             this.BasicEffect.VertexColorEnabled = false;
-            this.BasicEffect.Alpha = 1 - height * 0.2f;
+            this.BasicEffect.Alpha = alphaRealAlpha;
 
             this.BasicEffect.CurrentTechnique.Passes[0].Apply();
             // Depth is off and alpha blending is on, so the shadow lies over the terrain it was

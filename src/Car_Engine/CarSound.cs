@@ -26,7 +26,7 @@ namespace Car_Engine
         public SoundEffect EnginSoundShotEffect;
 
         private ContentManager Content;
-        private long LastUpdateTime = 0;
+        private long LastUpdateTime = DateTime.Now.Ticks;
         private long LastEngineSoundTime = 0;
         public bool Enable = true;
         Random Rnd = new Random();
@@ -78,11 +78,7 @@ namespace Car_Engine
                 // 0.5 that is every 20 ms, at gas 0 every 40 ms.
                 if ((1 - gas) < (currentTime - LastEngineSoundTime) / 400000.0)
                 {
-                    SoundEffectInstance sound = EnginSoundEffect.CreateInstance();
-                    sound.Volume = 0.1f;
-                    sound.Pitch = gas - 0.7f + rnd * 0.2f;
-                    sound.Pan = 0;
-                    sound.Play();
+                    EnginSoundEffect.Play(0.1f, gas - 0.7f + rnd * 0.2f, 0);
                     LastEngineSoundTime = currentTime;
                 }
                 // 1000000 ticks is 0.1 s, so dTs is in tenths of a second.
@@ -91,9 +87,7 @@ namespace Car_Engine
                 // between egas and Gas.
                 if (rnd2 < dTs * taho)
                 {
-                    SoundEffectInstance sound = EnginSoundShotEffect.CreateInstance();
-                    sound.Volume = 0.3f;
-                    sound.Play();
+                    EnginSoundShotEffect.Play(0.3f, 0, 0);
                     _Car.Physics.EngineShot();
                 }
             }

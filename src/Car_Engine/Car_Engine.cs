@@ -228,6 +228,7 @@ namespace Car_Engine
 
                 Physics.Elements.Add(wheel);
             }
+            Physics.UpdateCarParams();
         }
 
         public void Draw(Track _Track, Matrix _View, Matrix _Proj)
@@ -622,10 +623,13 @@ namespace Car_Engine
             {
                 if ((GasAnalog) || (BrakeAnalog))
                 {
-                    // Brake is not reset when gas is positive, so the previous brake value stays
-                    // in place.
+                    // Positive gas releases the brake, also when the steering assist raised gas
+                    // past 1.
                     if (Gas > 0)
+                    {
                         _Car.Physics.Gas = Gas;
+                        _Car.Physics.Brake = 0;
+                    }
                     else
                     {
                         _Car.Physics.Gas = 0;

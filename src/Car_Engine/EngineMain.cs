@@ -199,7 +199,9 @@ namespace Car_Engine
         public void CreateScreenRT()
         {
             // The targets match the viewport size, so this must run again after the viewport
-            // changes. The large pair is 1.5 times as tall for the big reflection mode.
+            // changes. The large pair is 1.5 times as tall for the big reflection mode. The old
+            // targets are disposed first.
+            if (this.Screen != null) { this.Screen.Dispose(); this.ScreenTemp.Dispose(); this.ScreenLarge.Dispose(); this.ScreenLargeTemp.Dispose(); }
             this.Screen = new RenderTarget2D(this.GraphicsDevice, this.GraphicsDevice.Viewport.Width, this.GraphicsDevice.Viewport.Height, false, SurfaceFormat.Color, DepthFormat.Depth24);
             this.ScreenTemp = new RenderTarget2D(this.GraphicsDevice, this.GraphicsDevice.Viewport.Width, this.GraphicsDevice.Viewport.Height, false, SurfaceFormat.Color, DepthFormat.Depth24);
             this.ScreenLarge = new RenderTarget2D(this.GraphicsDevice, this.GraphicsDevice.Viewport.Width, (int)(this.GraphicsDevice.Viewport.Height * 1.5f), false, SurfaceFormat.Color, DepthFormat.Depth24);
@@ -287,6 +289,7 @@ namespace Car_Engine
             }
             catch
             {
+                FreeCarsPool[_N].FreeObject(c);
             }
         }
 

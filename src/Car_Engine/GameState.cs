@@ -38,8 +38,8 @@ namespace Car_Engine
         public GameState()
         {
             
-            // Car 0 is always unlocked in a new state; Load appends to this list rather than
-            // replacing it.
+            // Car 0 is always unlocked in a new state; Load replaces this list with the saved one,
+            // which holds car 0 too.
             CarOpen.Add(0);
         }
         /// <summary>
@@ -86,7 +86,7 @@ namespace Car_Engine
 
                 Money = BitConverter.ToInt32(data[0], 0);
 
-                // Load adds to the existing lists, so calling it twice or after edits duplicates
+                // Load adds to the map lists, so calling it twice or after edits duplicates their
                 // entries.
                 MapOpen.AddRange(data[1]);
 
@@ -99,6 +99,7 @@ namespace Car_Engine
                     MapTimes.Add((GameState.MapTime)StructManager.ArrayToStruct(data[3 + i], typeof(MapTime)));              
                 }
 
+                CarOpen.Clear();
                 CarOpen.AddRange(data[3 + J]);
 
                 ChallengeOpen = BitConverter.ToInt32(data[4 + J], 0);

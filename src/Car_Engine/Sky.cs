@@ -56,12 +56,12 @@ namespace Car_Engine
             // stays aligned to the bottom of the viewport.
             SpriteBatch.Draw(Gradient, new Rectangle(0,
                 Math.Min((int)(_View.Forward.Z * GraphicsDevice.PresentationParameters.BackBufferHeight), 0) + GraphicsDevice.Viewport.Height - GraphicsDevice.PresentationParameters.BackBufferHeight,
-                GraphicsDevice.PresentationParameters.BackBufferWidth, GraphicsDevice.PresentationParameters.BackBufferHeight), new Rectangle(0, 0, Sun.Width, Sun.Height), Color.White);
+                GraphicsDevice.PresentationParameters.BackBufferWidth, GraphicsDevice.PresentationParameters.BackBufferHeight), new Rectangle(0, 0, Gradient.Width, Gradient.Height), Color.White);
 
             // Only a negative projected Z gets a drawn sun; the glow fades in as -Z grows to 1.
             if (ScreenPos.Z < 0)
             {
-                SpriteBatch.Draw(Sun_Oriol, pos, new Rectangle(0, 0, Sun.Width, Sun.Height), Color.Lerp(_Track.Options.SunColor, Color.Red, 0.2f) * 0.7f * Math.Min(-ScreenPos.Z, 1.0f), 0, new Vector2(Sun_Oriol.Width, Sun_Oriol.Height) / 2, new Vector2(40, 20), SpriteEffects.None, 0);
+                SpriteBatch.Draw(Sun_Oriol, pos, new Rectangle(0, 0, Sun_Oriol.Width, Sun_Oriol.Height), Color.Lerp(_Track.Options.SunColor, Color.Red, 0.2f) * 0.7f * Math.Min(-ScreenPos.Z, 1.0f), 0, new Vector2(Sun_Oriol.Width, Sun_Oriol.Height) / 2, new Vector2(40, 20), SpriteEffects.None, 0);
                 SpriteBatch.Draw(Sun, pos, new Rectangle(0, 0, Sun.Width, Sun.Height), _Track.Options.SunColor, 0, new Vector2(Sun.Width, Sun.Height) / 2, 2, SpriteEffects.None, 0);
             }
             SpriteBatch.End();
