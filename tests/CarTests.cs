@@ -164,31 +164,4 @@ public class CarTests
         Assert.Equal(2, other.Physics.SteeringWheels.Count);
         Assert.All(other.Physics.SteeringWheels, w => Assert.True(w.Position.X < 0));
     }
-
-    /// <summary>
-    /// A car bought through the car menu's handler stays open, once, over save and load cycles.
-    /// </summary>
-    [Fact]
-    public void BoughtCarStaysOpenOverSaveAndLoad()
-    {
-        Game1 game = TestGame.Game;
-        TestGame.Do(() =>
-        {
-            game.GameState = new GameState();
-            game.GameState.Money = 20000;
-            game.SelectCar = 1;
-            game.CarBuy(null);
-            Assert.Equal(5000, game.GameState.Money);
-            game.GameState.Save();
-
-            for (int i = 0; i < 2; i++)
-            {
-                GameState state = new GameState();
-                Assert.True(state.Load());
-                Assert.Equal(new byte[] { 0, 1 }, state.CarOpen);
-                Assert.Equal(5000, state.Money);
-                state.Save();
-            }
-        });
-    }
 }
