@@ -213,17 +213,17 @@ namespace XNA_Car_Game
             };
             Gui.MainElement.Add(r);
 
-            GUI.Lable OnlineModelLable = new GUI.Lable();
-            OnlineModelLable.Rectangle.Position = new Vector2(0.06555556f, 0.16333333f);
-            OnlineModelLable.Text = "Nickname: ";
-            Gui.MainElement.Add(OnlineModelLable);
+            GUI.Lable NicknameLable = new GUI.Lable();
+            NicknameLable.Rectangle.Position = new Vector2(0.06555556f, 0.16333333f);
+            NicknameLable.Text = "Nickname: ";
+            Gui.MainElement.Add(NicknameLable);
 
             GUI.TextBox Tb = new GUI.TextBox();
             Tb.Rectangle.Position = new Vector2(0.03f, 0f);
                 Tb.Rectangle.Size = new Vector2(1.8f, 0.3f);
                 // StickVertical ties the box's vertical placement to the "Nickname:" label, and
                 // BeforeEnd aligns it toward the right edge of its parent.
-                Tb.Rectangle.StickVertical = OnlineModelLable;
+                Tb.Rectangle.StickVertical = NicknameLable;
                 Tb.Rectangle.Y.Type = GUI.GUIValueTypes.Center;
                 Tb.Rectangle.X.Type = GUI.GUIValueTypes.BeforeEnd;
             Tb.Text = Game.Online.PlayerName;
