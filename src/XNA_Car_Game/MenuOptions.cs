@@ -164,7 +164,7 @@ namespace XNA_Car_Game
                         b.Rectangle.Position = new Vector2(1 / (4f * 7) + j / 7f, 1 / (3f * row) + i / ((float)row));
                         // Width is 1/14, which is half the 1/7 cell pitch. Height is 1/(2·5) =
                         // 0.1, which is well under the 0.25 row pitch.
-                        b.Rectangle.Size = new Vector2(1 /( 2f*7f), 1/(2f*(float)(row+1)));                      
+                        b.Rectangle.Size = new Vector2(1 /( 2f*7f), 1/(2f*(row+1)));                      
                         b.Resizer.Resizeble = false;
                         b.Mover.Moveble = false;
                         // Challenges below ChallengeOpen have been passed and are shown
