@@ -291,8 +291,7 @@ namespace XNA_Car_Game
         /// </summary>
         public void CreateSelectChallengeMenu()
         {
-            Viewport V = Game.GraphicsDevice.Viewport;
-            float W = V.Width;
+            float W = Game.GraphicsDevice.Viewport.Width;
             float H = Game.GraphicsDevice.Viewport.Height;
 
             Gui.Reset();
