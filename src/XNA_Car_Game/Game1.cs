@@ -594,7 +594,7 @@ namespace XNA_Car_Game
             
 
             float WheelAngle = 0;
-            float WheelAngle2 = 0;
+            float Gas = 0;
 
             if (ControlsMouse)
             {
@@ -603,12 +603,12 @@ namespace XNA_Car_Game
                 WheelAngle = -MouseState.X + GraphicsDevice.Viewport.Width / 2;
                 // The Y offset is divided by -300, so moving the cursor 150 px above centre gives
                 // 0.5 gas and moving below gives brake.
-                WheelAngle2 = MouseState.Y - GraphicsDevice.Viewport.Height / 2;
+                Gas = MouseState.Y - GraphicsDevice.Viewport.Height / 2;
 
                 WheelAngle /= 600;
-                WheelAngle2 /= -300;
+                Gas /= -300;
 
-                CarControlsCasual.CalcWheelAngle(Car, ref WheelAngle, ref WheelAngle2);
+                CarControlsCasual.CalcWheelAngle(Car, ref WheelAngle, ref Gas);
 
                 // Holding the left button centres the steering. Lines further down also skip
                 // applying input to the car while it is held.
@@ -631,11 +631,11 @@ namespace XNA_Car_Game
             // a negative total becomes brake.
             if (ControlBGas != null && ControlBGas.PressedLeft)
             {
-                WheelAngle2++;
+                Gas++;
             }
             if (ControlBBrake != null && ControlBBrake.PressedLeft)
             {
-                WheelAngle2--;
+                Gas--;
             }
 
             float Force = 0;
@@ -659,15 +659,15 @@ namespace XNA_Car_Game
                 Car.Physics.WheelsAngle = WheelAngle;
                 // Gas and brake are never set together. A negative value is flipped to a positive
                 // brake amount.
-                if (WheelAngle2 > 0)
+                if (Gas > 0)
                 {
-                    Car.Physics.Gas = WheelAngle2;
+                    Car.Physics.Gas = Gas;
                     Car.Physics.Brake = 0;
                 }
                 else
                 {
                     Car.Physics.Gas = 0;
-                    Car.Physics.Brake = -WheelAngle2;
+                    Car.Physics.Brake = -Gas;
                 }
 
             }
