@@ -705,7 +705,7 @@ namespace XNA_Car_Game
                 {
                     // Plots the response curve y = min((x * multiplier)^order, 1) over 100 points.
                     // With multiplier 1 and order 2, the point at i = 50 sits at 0.25.
-                    WheelElements.Elements[i].Rectangle.Position = new Vector2((float)i / 100, (float)Math.Min(Math.Pow((float)i * Engine.Options.WheelMultipler / 100, Engine.Options.WheelOrder), 1));
+                    WheelElements.Elements[i].Rectangle.Position = new Vector2((float)i / 100, (float)Math.Min(Math.Pow(i * Engine.Options.WheelMultipler / 100, Engine.Options.WheelOrder), 1));
                 }
 
                 WheelElements = MenuOptions.WheelScreen.Elements[2];
@@ -720,7 +720,7 @@ namespace XNA_Car_Game
                 {
                     // Plots the current input through the same curve. These loops assume each
                     // chart element has at least 100 children.
-                    WheelElements.Elements[i].Rectangle.Position = new Vector2((float)i / 100, (float)Math.Min(Math.Pow((float)Math.Abs(WheelAngle * Engine.Options.WheelMultipler), Engine.Options.WheelOrder), 1));
+                    WheelElements.Elements[i].Rectangle.Position = new Vector2((float)i / 100, (float)Math.Min(Math.Pow(Math.Abs(WheelAngle * Engine.Options.WheelMultipler), Engine.Options.WheelOrder), 1));
                 }
 
 
