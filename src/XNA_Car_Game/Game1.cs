@@ -472,7 +472,7 @@ namespace XNA_Car_Game
                 byte[] Data = Car.State.SaveRace();
                 if (Online.OnlineModEnable == true)
                 {
-                    HTTPClient HTTP = new HTTPClient(ServerUrl + "Challenge" + SelectChallenge + "/AddReplay/", Data);
+                    new HTTPClient(ServerUrl + "Challenge" + SelectChallenge + "/AddReplay/", Data);
                 }
 
             }
