@@ -110,8 +110,7 @@ namespace Data_Helper
 
 			s.Seek(0, SeekOrigin.Begin);
 
-			byte[] b2 = _Out;
-			s.Read(b2, 0, b2.Length);
+			s.Read(_Out, 0, _Out.Length);
 		}
 
 		public static void DecompressArrayToArray(byte[] _B, int _Start, int _Count, byte[] _Out)
@@ -125,8 +124,7 @@ namespace Data_Helper
 
 			s.Seek(0, SeekOrigin.Begin);
 
-			byte[] b2 = _Out;
-			s.Read(b2, 0, b2.Length);
+			s.Read(_Out, 0, _Out.Length);
 		}
 
 		public static byte[] CompressArrayToArray(byte[] _B)
@@ -206,11 +204,9 @@ namespace Data_Helper
 		{
 			object structure = new object();
 			
-			int size = _Count;
+			IntPtr ptr = Marshal.AllocHGlobal(_Count);
 			
-			IntPtr ptr = Marshal.AllocHGlobal(size);
-			
-			Marshal.Copy(_Data, _Start, ptr, size);
+			Marshal.Copy(_Data, _Start, ptr, _Count);
 			
 			structure = Marshal.PtrToStructure(ptr, _Type);
 			
