@@ -40,27 +40,27 @@ namespace Car_Engine
                     // the shared model until the next draw changes them.
                     effect = (BasicEffect)part.Effect;
 
-                    float spk = 0;
-                    if (spk > 1) spk = 1;
-                    float numberal2 = 1;
-                    if (numberal2 > 1) numberal2 = 1;
-                    if (numberal2 > 0)
+                    float grassLight = 0;
+                    if (grassLight > 1) grassLight = 1;
+                    float sunLight = 1;
+                    if (sunLight > 1) sunLight = 1;
+                    if (sunLight > 0)
                     {               
                         effect.DirectionalLight0.Enabled = true;
                         // The direction is negated, so (1,-1,1) is the side the light comes from.
                         effect.DirectionalLight0.Direction = -new Vector3(1, -1, 1);
                         // Color(255,200,100) becomes about (1, 0.78, 0.39); times 0.5 gives a
                         // warm, half-strength light.
-                        effect.DirectionalLight0.SpecularColor = (new Color(255, 200, 100).ToVector3() * 0.5f * numberal2);
-                        effect.DirectionalLight0.DiffuseColor = (new Color(255, 200, 100).ToVector3() * 0.5f * numberal2);
+                        effect.DirectionalLight0.SpecularColor = (new Color(255, 200, 100).ToVector3() * 0.5f * sunLight);
+                        effect.DirectionalLight0.DiffuseColor = (new Color(255, 200, 100).ToVector3() * 0.5f * sunLight);
                     }
                     else { effect.DirectionalLight0.Enabled = false; }
-                    if (spk > 0)
+                    if (grassLight > 0)
                     {
                         effect.DirectionalLight2.Enabled = true;
                         effect.DirectionalLight2.Direction = Vector3.UnitZ;
-                        effect.DirectionalLight2.SpecularColor = (Color.Green.ToVector3() * 0.1f * spk);
-                        effect.DirectionalLight2.DiffuseColor = (Color.Green.ToVector3() * 0.1f * spk);
+                        effect.DirectionalLight2.SpecularColor = (Color.Green.ToVector3() * 0.1f * grassLight);
+                        effect.DirectionalLight2.DiffuseColor = (Color.Green.ToVector3() * 0.1f * grassLight);
                     }
                     else { effect.DirectionalLight2.Enabled = false; }
 
@@ -76,24 +76,24 @@ namespace Car_Engine
                     effect = (BasicEffect)part.Effect;
 
 
-                    float spk = 0;
-                    if (spk > 1) spk = 1;
-                    float numberal2 = 1;
-                    if (numberal2 > 1) numberal2 = 1;
-                    if (numberal2 > 0)
+                    float grassLight = 0;
+                    if (grassLight > 1) grassLight = 1;
+                    float sunLight = 1;
+                    if (sunLight > 1) sunLight = 1;
+                    if (sunLight > 0)
                     {
                         effect.DirectionalLight0.Enabled = true;
                         effect.DirectionalLight0.Direction = -new Vector3(1, -1, 1);
-                        effect.DirectionalLight0.SpecularColor = (new Color(255, 200, 100).ToVector3() * 0.5f * numberal2);
-                        effect.DirectionalLight0.DiffuseColor = (new Color(255, 200, 100).ToVector3() * 0.5f * numberal2);
+                        effect.DirectionalLight0.SpecularColor = (new Color(255, 200, 100).ToVector3() * 0.5f * sunLight);
+                        effect.DirectionalLight0.DiffuseColor = (new Color(255, 200, 100).ToVector3() * 0.5f * sunLight);
                     }
                     else { effect.DirectionalLight0.Enabled = false; }
-                    if (spk > 0)
+                    if (grassLight > 0)
                     {
                         effect.DirectionalLight2.Enabled = true;
                         effect.DirectionalLight2.Direction = Vector3.UnitZ;
-                        effect.DirectionalLight2.SpecularColor = (Color.Green.ToVector3() * 0.1f * spk);
-                        effect.DirectionalLight2.DiffuseColor = (Color.Green.ToVector3() * 0.1f * spk);
+                        effect.DirectionalLight2.SpecularColor = (Color.Green.ToVector3() * 0.1f * grassLight);
+                        effect.DirectionalLight2.DiffuseColor = (Color.Green.ToVector3() * 0.1f * grassLight);
                     }
                     else { effect.DirectionalLight2.Enabled = false; }
 
@@ -167,13 +167,13 @@ namespace Car_Engine
                 {
                     effect = (BasicEffect)part.Effect;
 
-                    float spk = (trackHeight - height + 2);
-                    if (spk > 1) spk = 1;
-                    float numberal2 = (height - shadow + 1);
-                    if (numberal2 > 1) numberal2 = 1;
-                    numberal2 = 1;
-                    spk = -1;
-                    if (numberal2 > 0)
+                    float grassLight = (trackHeight - height + 2);
+                    if (grassLight > 1) grassLight = 1;
+                    float sunLight = (height - shadow + 1);
+                    if (sunLight > 1) sunLight = 1;
+                    sunLight = 1;
+                    grassLight = -1;
+                    if (sunLight > 0)
                     {
                         effect.DirectionalLight0.Enabled = true;
                         // The sun position is negated, so the light travels from the sun toward
@@ -181,17 +181,17 @@ namespace Car_Engine
                         effect.DirectionalLight0.Direction = -_Track.Options.SunPosition;
                         effect.SpecularPower = 50;
                         effect.DirectionalLight0.SpecularColor = 
-                            (new Color(255, 230, 150).ToVector3() * 0.3f * numberal2*5);
+                            (new Color(255, 230, 150).ToVector3() * 0.3f * sunLight*5);
                         effect.DirectionalLight0.DiffuseColor = 
-                            (new Color(255, 200, 100).ToVector3() * 0.8f * numberal2);
+                            (new Color(255, 200, 100).ToVector3() * 0.8f * sunLight);
                     }
                     else { effect.DirectionalLight0.Enabled = false; }
-                    if (spk > 0)
+                    if (grassLight > 0)
                     {
                         effect.DirectionalLight2.Enabled = true;
                         effect.DirectionalLight2.Direction = Vector3.UnitZ;
-                        effect.DirectionalLight2.SpecularColor = (Color.Green.ToVector3() * 0.1f * spk);
-                        effect.DirectionalLight2.DiffuseColor = (Color.Green.ToVector3() * 0.1f * spk);
+                        effect.DirectionalLight2.SpecularColor = (Color.Green.ToVector3() * 0.1f * grassLight);
+                        effect.DirectionalLight2.DiffuseColor = (Color.Green.ToVector3() * 0.1f * grassLight);
                     }
                     else { effect.DirectionalLight2.Enabled = false; }
 
@@ -217,26 +217,26 @@ namespace Car_Engine
                 {
                     effect = (BasicEffect)part.Effect;
 
-                    float spk = (trackHeight - height + 2);
-                    if (spk > 1) spk = 1;
-                    float numberal2 = (height - shadow + 1);
-                    if (numberal2 > 1) numberal2 = 1;
-                    numberal2 = 1;
-                    spk = -1;
-                    if (numberal2 > 0)
+                    float grassLight = (trackHeight - height + 2);
+                    if (grassLight > 1) grassLight = 1;
+                    float sunLight = (height - shadow + 1);
+                    if (sunLight > 1) sunLight = 1;
+                    sunLight = 1;
+                    grassLight = -1;
+                    if (sunLight > 0)
                     {
                         effect.DirectionalLight0.Enabled = true;
                         effect.DirectionalLight0.Direction = -_Track.Options.SunPosition;
-                        effect.DirectionalLight0.SpecularColor = (new Color(255, 200, 100).ToVector3() * 0.5f * numberal2*5);
-                        effect.DirectionalLight0.DiffuseColor = (new Color(255, 200, 100).ToVector3() * 0.5f * numberal2);
+                        effect.DirectionalLight0.SpecularColor = (new Color(255, 200, 100).ToVector3() * 0.5f * sunLight*5);
+                        effect.DirectionalLight0.DiffuseColor = (new Color(255, 200, 100).ToVector3() * 0.5f * sunLight);
                     }
                     else { effect.DirectionalLight0.Enabled = false; }
-                    if (spk > 0)
+                    if (grassLight > 0)
                     {
                         effect.DirectionalLight2.Enabled = true;
                         effect.DirectionalLight2.Direction = Vector3.UnitZ;
-                        effect.DirectionalLight2.SpecularColor = (Color.Green.ToVector3() * 0.1f * spk);
-                        effect.DirectionalLight2.DiffuseColor = (Color.Green.ToVector3() * 0.1f * spk);
+                        effect.DirectionalLight2.SpecularColor = (Color.Green.ToVector3() * 0.1f * grassLight);
+                        effect.DirectionalLight2.DiffuseColor = (Color.Green.ToVector3() * 0.1f * grassLight);
                     }
                     else { effect.DirectionalLight2.Enabled = false; }
 
