@@ -64,16 +64,16 @@ namespace Car_Engine
                 CarEngineSound.Volume = 0.3f;
                 // An egas of 0..1 maps to a pitch of -1..1.
                 CarEngineSound.Pitch = Math.Abs(_Car.Physics.egas) * 2 - 1;
-                float sleep = 0;
+                float skid = 0;
                 foreach (Wheel w in _Car.Physics.Elements)
                     if (w.Skid)
                     {
                         // The loudest skidding wheel sets the gravel volume, which is capped at 1
                         // below.
-                        sleep = Math.Max(sleep, w.SurfaceVelocity.Length() * w.Suspension / 1);
+                        skid = Math.Max(skid, w.SurfaceVelocity.Length() * w.Suspension / 1);
                     }
-                if (sleep > 1) sleep = 1;
-                WheelsSkeedSound.Volume =  sleep;
+                if (skid > 1) skid = 1;
+                WheelsSkeedSound.Volume =  skid;
                 // 400000 ticks is 40 ms. A pulse plays once elapsed/40 ms exceeds 1 - gas: at gas
                 // 0.5 that is every 20 ms, at gas 0 every 40 ms.
                 if ((1 - gas) < (currentTime - LastEngineSoundTime) / 400000.0)
