@@ -532,8 +532,8 @@ namespace Car_Engine
                         {
                             // Random / dt is below 100 with probability 100 * dt, so a skidding
                             // wheel emits about 100 particles each second whatever the step size.
-                            float Vold = (float)Rnd.NextDouble() / dt;
-                            if (Vold < 100)
+                            float Chance = (float)Rnd.NextDouble() / dt;
+                            if (Chance < 100)
                             {
                                 Vector3 Pos = new Vector3((float)Rnd.NextDouble() - 0.5f, (float)Rnd.NextDouble() - 0.5f, (float)Rnd.NextDouble() - 0.5f) * new Vector3(1, 1, 0.7f);
                                 Vector3 WPos = c.Physics.GetWheelPosition3D(i) + Pos;
