@@ -150,20 +150,17 @@ namespace Car_Engine
                 Physics.TractionControl_Disable = false;
                 Physics.ABS = cur_s.ABS;
 
-                CarUpdateState cs = cur_s;
-                CarUpdateState ps = prev_s;
-
                 // Fraction of the current recorded step still to cover: ReplayState runs 1..N, so
                 // with N = 4 the factor goes 1, 0.75, 0.5, 0.25, blending from the previous state
                 // toward the current one.
                 float factor = 1 - (ReplayState - 1) / ((float)cur_s.N);
 
-                // Lerp takes cs first, so factor 1 gives the previous state and factor 0 gives the
+                // Lerp takes cur_s first, so factor 1 gives the previous state and factor 0 gives the
                 // current one; the quaternion is renormalised because a straight lerp shortens it.
-                Physics.CarRotation = Matrix.CreateFromQuaternion(Quaternion.Normalize(Quaternion.Lerp(cs.Rotation, ps.Rotation, factor)));
-                Physics.Position = Vector3.Lerp(cs.Position, ps.Position, factor);
-                Physics.Velocity = Vector3.Lerp(cs.Velocity, ps.Velocity, factor);
-                Physics.AngleVelocity = Vector3.Lerp(cs.AngleVelocity, ps.AngleVelocity, factor);
+                Physics.CarRotation = Matrix.CreateFromQuaternion(Quaternion.Normalize(Quaternion.Lerp(cur_s.Rotation, prev_s.Rotation, factor)));
+                Physics.Position = Vector3.Lerp(cur_s.Position, prev_s.Position, factor);
+                Physics.Velocity = Vector3.Lerp(cur_s.Velocity, prev_s.Velocity, factor);
+                Physics.AngleVelocity = Vector3.Lerp(cur_s.AngleVelocity, prev_s.AngleVelocity, factor);
 
                 // Position and velocity are set directly here instead of being simulated, so the
                 // derived values that AfterPhysicsUpdate computes must be refreshed by hand.
