@@ -329,8 +329,7 @@ namespace Car_Engine
                     {
                         for (int i = 0; i < RaceCars.Count; i++)
                         {
-                            var c = RaceCars[i];
-                            UpdateCar(c, step);
+                            UpdateCar(RaceCars[i], step);
                         }
                         // Cars are removed only after every car has been updated for this step, so
                         // indices stay valid inside the update loop. Each removal is followed by
@@ -421,17 +420,15 @@ namespace Car_Engine
 
         private void UpdateCar(Car _Car, float _Dt)
         {
-            float dtm = _Dt;
-            
             // Physics for a live car runs only when UpdatePhysics is set. Replayed cars always
             // advance so they follow their recorded states.
             if (UpdatePhysics && !_Car.FromReplay)
             {
-                _Car.Update(this.Track, dtm, CamPos);
+                _Car.Update(this.Track, _Dt, CamPos);
             }
             if (_Car.FromReplay)
             {
-                _Car.Update(this.Track, dtm, CamPos);
+                _Car.Update(this.Track, _Dt, CamPos);
                 if (_Car.ReplayEnd)
                 {
                     // A replay that has ended is kept alive, not removed, while the whole engine
@@ -860,8 +857,7 @@ namespace Car_Engine
                                 this.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
                                 this.GraphicsDevice.RasterizerState = RasterizerState.CullCounterClockwise;
                                 this.GraphicsDevice.BlendState = BlendState.AlphaBlend;
-                                Effect f = ReflectionsEffect;
-                                c.Render.DrawEffect(c.Physics, _View, _Proj, f);
+                                c.Render.DrawEffect(c.Physics, _View, _Proj, ReflectionsEffect);
                             }
 
                         }
