@@ -565,16 +565,12 @@ namespace Car_Engine
         public Vector3 GetWheelPosition3D(int _I)
         {
             // Wheel contact point with suspension compression, in world space.
-            Vector3 LCarPos = Vector3.Transform((Elements[_I].Position - (Elements[_I].Direction * Elements[_I].Suspension)), CarWorld);
-
-            return LCarPos;
+            return Vector3.Transform((Elements[_I].Position - (Elements[_I].Direction * Elements[_I].Suspension)), CarWorld);
         }
 
         public Vector3 GetWheelPosition3DSuspension(int _I)
         {
-            Vector3 LCarPos = Vector3.Transform(Elements[_I].Position, CarWorld);
-
-            return LCarPos;
+            return Vector3.Transform(Elements[_I].Position, CarWorld);
         }
 
         public float GetWheelAngle(int _I)
