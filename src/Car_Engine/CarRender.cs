@@ -31,8 +31,6 @@ namespace Car_Engine
         public void Draw(CarPhysics _Car, Matrix _View, Matrix _Proj, BasicEffect _CarEffect)
         {
             BasicEffect effect = _CarEffect;
-            Vector2 pos = new Vector2(_Car.Position.X, _Car.Position.Y);
-            float height = _Car.Position.Z;
             foreach (ModelMesh mesh in CarModel.Meshes)
                 foreach (ModelMeshPart part in mesh.MeshParts)
                 {
