@@ -500,8 +500,8 @@ namespace Car_Engine
                     this.CamPos /= 1.8f;
                     this.CamPos *= Math.Max(this.Track.Width, this.Track.Height) * this.Track.MeterInPixel;
                     v *= Math.Max(this.Track.Width, this.Track.Height) * this.Track.MeterInPixel;
-                    this.CamPos += new Vector3((float)this.Track.Width, (float)this.Track.Height, 0) / 2 * this.Track.MeterInPixel;
-                    v += new Vector2((float)this.Track.Width, (float)this.Track.Height) / 2 * this.Track.MeterInPixel;
+                    this.CamPos += new Vector3(this.Track.Width, this.Track.Height, 0) / 2 * this.Track.MeterInPixel;
+                    v += new Vector2(this.Track.Width, this.Track.Height) / 2 * this.Track.MeterInPixel;
                     float h = this.Track.GetHeigh(v);
                     this.CamPos.Z = h + 150;
                     //По оси Z делаем плавную анимацию чтобы не подскачивало
@@ -509,7 +509,7 @@ namespace Car_Engine
                     if (this.CamPos.Z < h + 2) this.CamPos.Z = h + 2;
 
                     this.cam_track_look_z = this.CamPos.Z;
-                    this.CamLook = new Vector3((float)this.Track.Width, (float)this.Track.Height, 0) / 2 * this.Track.MeterInPixel;
+                    this.CamLook = new Vector3(this.Track.Width, this.Track.Height, 0) / 2 * this.Track.MeterInPixel;
                 }
             }
         }
@@ -1001,9 +1001,9 @@ namespace Car_Engine
                     SpriteBatch.Draw(CarInfo, new Rectangle(0, 0, 256, 128), Color.White);
                     // Engine gas selects one of the 64-by-128 frames laid out four to a row. A
                     // value of 1 gives frame 22, row 5 column 2.
-                    int j = (int)((float)Math.Abs(LookAtCar.Physics.egas) * 22);
+                    int j = (int)(Math.Abs(LookAtCar.Physics.egas) * 22);
                     SpriteBatch.Draw(this.CarControls, new Rectangle(0, 0, 256, 128), new Rectangle(j % 4 * 128, j / 4 * 64, 128, 64), Color.White);
-                    SpriteBatch.DrawString(SpriteFont, "" + (int)Speed, new Vector2(93, 2), new Color(220, 00, 00), 0, Vector2.Zero, scale, SpriteEffects.None, 0.0f);
+                    SpriteBatch.DrawString(SpriteFont, "" + Speed, new Vector2(93, 2), new Color(220, 00, 00), 0, Vector2.Zero, scale, SpriteEffects.None, 0.0f);
                     SpriteBatch.DrawString(SpriteFont, Time != null ? Time : "", new Vector2(93, 32), new Color(220, 00, 00), 0, Vector2.Zero, scale, SpriteEffects.None, 0.0f);
                     // The lap counter is clamped to RaceManager.Laps so a finished car does not
                     // show more laps than the race has.
