@@ -89,7 +89,7 @@ namespace Car_Engine
         {
             // Byte 127 is straight ahead: 0 reads -127/128 (about -0.99), 127 reads 0, and 255
             // reads exactly 1.
-            get { return (float)(wa - 127) / 128f; }
+            get { return (wa - 127) / 128f; }
             set { SetWheelsAngle(value); }
         }
 
@@ -102,7 +102,7 @@ namespace Car_Engine
         // Газ
         public float Gas
         {
-            get { return (float)(gas - 127) / 128f; }
+            get { return (gas - 127) / 128f; }
             set { SetGas(value); }
         }
 
@@ -112,7 +112,7 @@ namespace Car_Engine
         public float Brake
         {
             // 0 is released and 255 is full brake, so the range is 0 to 1.
-            get { return (float)brake / 255f; }
+            get { return brake / 255f; }
             set { SetBrake(value); }
         }
 
