@@ -431,7 +431,7 @@ namespace Car_Engine
                 case 1:
                     GasAnalogRec = new Rectangle((int)(w - 0.2f * w), (int)(0.2f * h), (int)(0.2f * w), (int)(0.5f * h));
                     BrakeAnalogRec = new Rectangle((int)(w - 0.2f * w), (int)(0.7f * h), (int)(0.2f * w), (int)(0.3f * h));
-                    WheelsAnalogRec = new Rectangle((int)(0), (int)(0.5f * h), (int)(0.4f * w), (int)(0.5f * h));
+                    WheelsAnalogRec = new Rectangle(0, (int)(0.5f * h), (int)(0.4f * w), (int)(0.5f * h));
                     break;
                 case 2:
                     GasAnalogRec = new Rectangle((int)(0.6f * w), (int)(0.5f * h), (int)(0.4f * w), (int)(0.25f * h));
@@ -473,7 +473,7 @@ namespace Car_Engine
                 case 1:
                     GasAnalogRec = new Rectangle((int)(w - 0.2f * w), (int)(0.38f * h), (int)(0.2f * w), (int)(0.3f * h));
                     BrakeAnalogRec = new Rectangle((int)(w - 0.2f * w), (int)(0.7f * h), (int)(0.2f * w), (int)(0.3f * h));
-                    WheelsAnalogRec = new Rectangle((int)(0), (int)(0.5f * h), (int)(0.4f * w), (int)(0.5f * h));
+                    WheelsAnalogRec = new Rectangle(0, (int)(0.5f * h), (int)(0.4f * w), (int)(0.5f * h));
                     WheelsAnalogEnable = true;
                     break;
                 case 2:
@@ -483,9 +483,9 @@ namespace Car_Engine
                     WheelsAnalogEnable = true;
                     break;
                 case 3:
-                    GasAnalogRec = new Rectangle((int)(0), (int)(0.5f * h), (int)(0.4f * w), (int)(0.25f * h));
-                    BrakeAnalogRec = new Rectangle((int)(0), (int)(0.75f * h), (int)(0.4f * w), (int)(0.25f * h));
-                    WheelsAnalogRec = new Rectangle((int)(0), (int)(0.5f * h), (int)(0.4f * w), (int)(0.5f * h));
+                    GasAnalogRec = new Rectangle(0, (int)(0.5f * h), (int)(0.4f * w), (int)(0.25f * h));
+                    BrakeAnalogRec = new Rectangle(0, (int)(0.75f * h), (int)(0.4f * w), (int)(0.25f * h));
+                    WheelsAnalogRec = new Rectangle(0, (int)(0.5f * h), (int)(0.4f * w), (int)(0.5f * h));
                     WheelsAnalogEnable = true;
                     break;
                 case 4:
@@ -504,8 +504,8 @@ namespace Car_Engine
                     WheelsAnalogEnable = false;
                     break;
                 case 7:
-                    GasAnalogRec = new Rectangle((int)(0), (int)(0.38f * h), (int)(0.2f * w), (int)(0.3f * h));
-                    BrakeAnalogRec = new Rectangle((int)(0), (int)(0.7f * h), (int)(0.2f * w), (int)(0.3f * h));
+                    GasAnalogRec = new Rectangle(0, (int)(0.38f * h), (int)(0.2f * w), (int)(0.3f * h));
+                    BrakeAnalogRec = new Rectangle(0, (int)(0.7f * h), (int)(0.2f * w), (int)(0.3f * h));
                     WheelsAnalogEnable = false;
                     break;
             }
