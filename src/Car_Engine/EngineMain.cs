@@ -318,9 +318,9 @@ namespace Car_Engine
                     // so ReplaySpeed 2 fits twice as many steps into a frame. ReplaySpeed must not
                     // be zero or the tick increment is infinite.
                     if (UpdateFromReplay)
-                        GameTime += (long)(10000000f * step / ReplaySpeed);
+                        GameTime += (long)(TimeSpan.TicksPerSecond * step / ReplaySpeed);
                     else
-                        GameTime += (long)(10000000f * step);
+                        GameTime += (long)(TimeSpan.TicksPerSecond * step);
 
                     // dtm sums only the simulated time of this frame, so the race manager and
                     // particles advance by the same amount as physics.
