@@ -535,7 +535,7 @@ namespace Car_Engine
                 {
                     // Wheels on the negative-Y side are turned 180° so the model faces outward.
                     // Spin is applied after that.
-                    WheelWorld = Matrix.CreateRotationZ((float)Math.PI) * Matrix.CreateRotationY(Wheels[i].Angle);
+                    WheelWorld = Matrix.CreateRotationZ(MathHelper.Pi) * Matrix.CreateRotationY(Wheels[i].Angle);
                 }
                 else
                 {
