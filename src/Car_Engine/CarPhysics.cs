@@ -280,8 +280,6 @@ namespace Car_Engine
 
                     int Direct = -1;
 
-                    Direct = -1;
-
                     // Bisection along the suspension axis: the step H/d halves each pass (0.7,
                     // 0.35, 0.175, ...), giving 10 passes with d up to 512. The direction flips
                     // toward the surface each time.
