@@ -70,7 +70,7 @@ namespace Car_Engine
                     {
                         // The loudest skidding wheel sets the gravel volume, which is capped at 1
                         // below.
-                        skid = Math.Max(skid, w.SurfaceVelocity.Length() * w.Suspension / 1);
+                        skid = Math.Max(skid, w.SurfaceVelocity.Length() * w.Suspension);
                     }
                 if (skid > 1) skid = 1;
                 WheelsSkeedSound.Volume =  skid;
