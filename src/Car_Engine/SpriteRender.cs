@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using MathHelperXNA = Microsoft.Xna.Framework.MathHelper;
 //-----------------------------------------------------------------------------
 public class SpriteRender {
     //-------------------------------------------------------------------------
