@@ -80,7 +80,6 @@ public class SpriteRender {
         // Same quad layout with per-vertex colour. Flags and dust overwrite the colour each frame,
         // and white is only the starting value.
         VertexPCT = new VertexPositionColorTexture[6000];
-        var Rand = new Random();
         for (int i = 0; i < VertexPT.Length / 6; i++) {
             VertexPCT[i * 6] = new VertexPositionColorTexture(new Vector3(), Color.White, new Vector2(0, 1));
             VertexPCT[i * 6 + 1] = new VertexPositionColorTexture(new Vector3(), Color.White, new Vector2(1, 1));
@@ -170,10 +169,9 @@ public class SpriteRender {
             }
         }
 
-        var _Effect = Effect;
-        _Effect.CurrentTechnique.Passes[0].Apply();
+        Effect.CurrentTechnique.Passes[0].Apply();
         if (Count != 0)
-            _Effect.GraphicsDevice.DrawUserPrimitives<VertexPositionTexture>(PrimitiveType.TriangleList, VertexPT, 0, Count * 2);
+            Effect.GraphicsDevice.DrawUserPrimitives<VertexPositionTexture>(PrimitiveType.TriangleList, VertexPT, 0, Count * 2);
     }
 
     public void DrawFlags(List<MapObject> _Objects, Track _Track, Matrix _View, Matrix _Proj) {
@@ -237,11 +235,10 @@ public class SpriteRender {
         // it back off, because both methods share Effect.
         Effect.VertexColorEnabled = true;
         Effect.Texture = Flag;
-        var _Effect = Effect;
-        _Effect.CurrentTechnique.Passes[0].Apply();
+        Effect.CurrentTechnique.Passes[0].Apply();
 
         if (Count != 0)
-            _Effect.GraphicsDevice.DrawUserPrimitives<VertexPositionColorTexture>(PrimitiveType.TriangleList, VertexPCT, 0, Count * 2);
+            Effect.GraphicsDevice.DrawUserPrimitives<VertexPositionColorTexture>(PrimitiveType.TriangleList, VertexPCT, 0, Count * 2);
     }
 
     public void Draw(Particals _Particals, Track _Track,  Matrix _View, Matrix _Proj) {
