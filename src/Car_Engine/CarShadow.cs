@@ -37,17 +37,17 @@ namespace Car_Engine
             float height = _Car.Physics.Position.Z-_Track.GetHeigh(center)-0.5f;
             // Fades by 0.2 per unit. For example, height 2 gives alpha 0.6; at height 5 or more
             // nothing is drawn.
-            float alphaRealAlpha = 1 - height * 0.2f;
-            if (alphaRealAlpha <= 0) return;
-            if (alphaRealAlpha > 1) alphaRealAlpha = 1;
+            float alpha = 1 - height * 0.2f;
+            if (alpha <= 0) return;
+            if (alpha > 1) alpha = 1;
             float sizeWheelX = 0;
             float sizeWheelY = 0;
-            float rotationZ = 0;
+            float textureShift = 0;
             for (int i = 0; i < _Car.Physics.Wheels.Count; i++)
             {
                 sizeWheelX += Math.Abs(_Car.Physics.Wheels[i].Position.X);
                 sizeWheelY += Math.Abs(_Car.Physics.Wheels[i].Position.Y);
-                rotationZ += _Car.Physics.Wheels[i].Position.X;
+                textureShift += _Car.Physics.Wheels[i].Position.X;
 
             }
             // Averaged absolute wheel offsets give the car's footprint. At least one wheel is
@@ -56,14 +56,14 @@ namespace Car_Engine
             sizeWheelY /= _Car.Physics.Wheels.Count;
             // The mean signed X offset, divided by the patch size, becomes a shift in texture
             // space.
-            rotationZ /= _Car.Physics.Wheels.Count*size;
+            textureShift /= _Car.Physics.Wheels.Count*size;
             // Example: a mean wheel X of 1.25 with alpha 1 gives 2.5 / (1.25 × 2) = 1.
-            float sizeX = 2.5f / (sizeWheelX* (alphaRealAlpha + 1));
+            float sizeX = 2.5f / (sizeWheelX* (alpha + 1));
             float sizeY = 0.8f / sizeWheelY;
             // Centres the UVs on (0.5, 0.5), turns them by the car's heading, scales, shifts, then
             // moves them back. The texture turns with the car while the grid stays axis-aligned.
-            Matrix WorldMatrix = Matrix.CreateTranslation(new Vector3(-0.5f, -0.5f, 0)) * Matrix.CreateRotationZ(-angle) *
-                Matrix.CreateScale(new Vector3(sizeY, sizeX, 0))* Matrix.CreateTranslation(0,rotationZ,0)*  Matrix.CreateTranslation(new Vector3(0.5f, 0.5f, 0));
+            Matrix TextureMatrix = Matrix.CreateTranslation(new Vector3(-0.5f, -0.5f, 0)) * Matrix.CreateRotationZ(-angle) *
+                Matrix.CreateScale(new Vector3(sizeY, sizeX, 0))* Matrix.CreateTranslation(0,textureShift,0)*  Matrix.CreateTranslation(new Vector3(0.5f, 0.5f, 0));
 
 
             // Size 6 over 3 cells gives 2 world units per cell, and each cell spans 1/3 of the
@@ -77,7 +77,7 @@ namespace Car_Engine
             {
                 for (int j = 0; j < Size; j++)
                 {
-                    float heaver = 0;
+                    float lift = 0;
 
                     Vector2 posXY_00 = center + new Vector2(i, j) * scale;
                     Vector2 posXY_01 = center + new Vector2(i + 1, j) * scale;
@@ -85,10 +85,10 @@ namespace Car_Engine
                     Vector2 posXY_11 = center + new Vector2(i + 1, j + 1) * scale;
 
                     // Every corner takes the terrain height, so the patch bends with the ground.
-                    Vector3 pos_00 = new Vector3(posXY_00, _Track.GetHeigh(posXY_00)+heaver);
-                    Vector3 pos_01 = new Vector3(posXY_01, _Track.GetHeigh(posXY_01) + heaver);
-                    Vector3 pos_10 = new Vector3(posXY_10, _Track.GetHeigh(posXY_10) + heaver);
-                    Vector3 pos_11 = new Vector3(posXY_11, _Track.GetHeigh(posXY_11) + heaver);
+                    Vector3 pos_00 = new Vector3(posXY_00, _Track.GetHeigh(posXY_00)+lift);
+                    Vector3 pos_01 = new Vector3(posXY_01, _Track.GetHeigh(posXY_01) + lift);
+                    Vector3 pos_10 = new Vector3(posXY_10, _Track.GetHeigh(posXY_10) + lift);
+                    Vector3 pos_11 = new Vector3(posXY_11, _Track.GetHeigh(posXY_11) + lift);
 
 
 
@@ -99,10 +99,10 @@ namespace Car_Engine
 
 
 
-                    posXY_00 = Vector2.Transform(posXY_00, WorldMatrix);
-                    posXY_01 = Vector2.Transform(posXY_01, WorldMatrix);
-                    posXY_10 = Vector2.Transform(posXY_10, WorldMatrix);
-                    posXY_11 = Vector2.Transform(posXY_11, WorldMatrix);
+                    posXY_00 = Vector2.Transform(posXY_00, TextureMatrix);
+                    posXY_01 = Vector2.Transform(posXY_01, TextureMatrix);
+                    posXY_10 = Vector2.Transform(posXY_10, TextureMatrix);
+                    posXY_11 = Vector2.Transform(posXY_11, TextureMatrix);
 
                     // Cell (i, j) uses six slots starting at (i + Size × j) × 6.
                     this.Vertex[(i + Size * j) * 6] = new VertexPositionTexture(pos_00, posXY_00);
@@ -122,7 +122,7 @@ namespace Car_Engine
             this.BasicEffect.Projection = _Proj;
             this.BasicEffect.LightingEnabled = false;
             this.BasicEffect.VertexColorEnabled = false;
-            this.BasicEffect.Alpha = alphaRealAlpha;
+            this.BasicEffect.Alpha = alpha;
 
             this.BasicEffect.CurrentTechnique.Passes[0].Apply();
             // Depth is off and alpha blending is on, so the shadow lies over the terrain it was
