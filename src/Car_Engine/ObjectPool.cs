@@ -23,16 +23,16 @@ namespace Car_Engine
         public object GetObject()
         {
             // Returns null when empty, so callers must create their own object.
-            object Array = null;
+            object Obj = null;
             lock (Pool)
             {
                 if (Pool.Count != 0)
                 {
-                    Array = Pool.First.Value;
+                    Obj = Pool.First.Value;
                     Pool.RemoveFirst();
                 }
             }
-            return Array;
+            return Obj;
         }
         public void FreeObject(object _Obj)
         {
