@@ -46,8 +46,7 @@ namespace Car_Engine
         public Car GetCar(int _N)
         {
             byte[] bytes = CarFiles[_N];
-            Car car = new Car(Content.Load<Model>(CarModels[_N]), Content.Load<Model>(WheelModels[_N]), bytes, _N);
-            return car;
+            return new Car(Content.Load<Model>(CarModels[_N]), Content.Load<Model>(WheelModels[_N]), bytes, _N);
         }
     }
 }
