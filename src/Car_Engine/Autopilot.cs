@@ -124,9 +124,8 @@ namespace Car_Engine
 			v.Normalize();
 			float ang = (float)Math.Acos(Vector2.Dot(np, v)) *
 				Math.Sign(-np.X *v.Y + np.Y * v.X);
-			float steer = ang;
 
-			float toangle = steer;
+			float toangle = ang;
 			float gas;
 			float breaks;
 
