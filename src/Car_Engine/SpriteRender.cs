@@ -130,7 +130,7 @@ public class SpriteRender {
            
             // Varies tree size by list position in a cycle of 8. For example, i = 3 gives a factor
             // of 8, so the tree is 20 wide each side and 80 tall.
-            Size =new Vector3(2.5f, 2.5f, 10) *(float) (5 + i % 8);
+            Size =new Vector3(2.5f, 2.5f, 10) * (5 + i % 8);
 
             // Type 254 gets a small fixed size and a small lift above the ground.
             if (Object.T == 254) {
