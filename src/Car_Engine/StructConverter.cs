@@ -31,10 +31,9 @@ public  static class StructManager {
     public static object ArrayToStruct(byte[] _Data, int _Start, int _Count, Type _Type) {
         object Result = new object();
 
-        int Size = _Count;
-        IntPtr Buffer = Marshal.AllocHGlobal(Size);
+        IntPtr Buffer = Marshal.AllocHGlobal(_Count);
 
-        Marshal.Copy(_Data, _Start, Buffer, Size);
+        Marshal.Copy(_Data, _Start, Buffer, _Count);
         Result = Marshal.PtrToStructure(Buffer, _Type);
         Marshal.FreeHGlobal(Buffer);
 
