@@ -42,14 +42,14 @@ namespace Car_Engine
 
 		public float GetNearPoint(Vector2 _Pos)
 		{
-			float o = float.MaxValue;
+			float minDist = float.MaxValue;
 			float k = 0;
 			for (float i = -1.0f; i < 2.0f; i += 0.01f)
 			{
 				float d = Vector2.Distance(GetPoint(i), _Pos);
-				if (d < o)
+				if (d < minDist)
 				{
-					o = d;
+					minDist = d;
 					k = i;
 				}
 			}
