@@ -114,10 +114,6 @@ public class SpriteRender {
         var CameraPosition = Vector3.Transform(Vector3.Zero,Matrix.Invert(_View));
         Vector3 Size = new Vector3(3,3,10);
 
-        var Bill = -new Vector3(_View.M13, _View.M23, _View.M33);
-        Bill.Z = 0;
-        Bill.Normalize();
-
         int Count = 0;
 
         for (int i = 0; i < _Objects.Count; i++) {
