@@ -373,12 +373,12 @@ namespace GUI
             if (StickHorizontalElement != null)
                 Data.Add(StickHorizontalElement.IDFull.Save());
             else Data.Add(new byte[0]);
-            Data.Add(new byte[1] { (byte)StickHorizontalType});
+            Data.Add(new byte[1] { StickHorizontalType});
             Data.Add(BitConverter.GetBytes(StickHorizontalShift));
             if (StickVerticalElement != null)
                 Data.Add(StickVerticalElement.IDFull.Save());
             else Data.Add(new byte[0]);
-            Data.Add(new byte[1] { (byte)StickVerticalType});
+            Data.Add(new byte[1] { StickVerticalType});
             Data.Add(BitConverter.GetBytes(StickVerticalShift));
 			Data.Add(BitConverter.GetBytes(Elements.Count));
 			for (int i = 0; i < Elements.Count; i++)
