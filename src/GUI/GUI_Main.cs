@@ -131,14 +131,12 @@ namespace GUI
         /// </summary>
         public void Update(MouseState _MouseState)
         {
-            MouseState ms = _MouseState;
-            
             Width = GraphicsDevice.Viewport.Width;
             Height = GraphicsDevice.Viewport.Height;
 
             MainElement.Rectangle.Size = new Vector2(Width, Height);
 
-            MainElement.Update(ms, false);
+            MainElement.Update(_MouseState, false);
         }
 
 
