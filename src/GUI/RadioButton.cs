@@ -201,8 +201,7 @@ namespace GUI
                 if (Parent.Checked == true)
                     Num += 3;
 
-                Rectangle Rec_ = new Rectangle(Num * Width, 0, Width, Height);
-                FrameRander.DrawFrame(Rec, Rec_, GUI.Style.CheckBox, _SpriteBatch);
+                FrameRander.DrawFrame(Rec, new Rectangle(Num * Width, 0, Width, Height), GUI.Style.CheckBox, _SpriteBatch);
             }
             /// <summary>
             /// ?????????? HTML ??? ?????? ????????? ?????? ?? JS.
