@@ -16,7 +16,7 @@ namespace GUI
         /// <summary>
         /// Opaque white leaves the texture colours unchanged.
         /// </summary>
-        public Color Color = new Color(255, 255, 255, 255);
+        public Color Color = Color.White;
         /// <summary>
         /// ???? ? ?????????? ? ???????. 
         /// </summary>
