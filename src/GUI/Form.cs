@@ -110,7 +110,7 @@ namespace GUI
             // Position zero and size 1 by 1 make the form fill its parent, assuming the Rectangle
             // size is given as a fraction here.
             Rectangle.Position = Vector2.Zero;
-            Rectangle.Size = new Vector2(1, 1);
+            Rectangle.Size = Vector2.One;
         }
         public override List<byte[]> Save()
         {
