@@ -217,10 +217,10 @@ namespace GUI
 				bool closed = Elements[i].Update(_MouseState, _Closed);
 				_Closed = _Closed ? true : closed;
 			}
-			bool t = false;
+			bool closedHere = false;
 			if (Physical)
-				t = UpdateMouse(_MouseState, _Closed);
-			if ( t)
+				closedHere = UpdateMouse(_MouseState, _Closed);
+			if ( closedHere)
 				return true;
 			return _Closed;
 		}
